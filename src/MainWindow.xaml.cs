@@ -1063,12 +1063,12 @@ namespace GPUOC_APP
                         this.SetWMI.FileExec("gpuoccontrol.exe", "1_m_" + this.GPUMOC2_Freq);
                         if (this.btn_linear.IsChecked == true)
                         {
-                            this.GPUOC_Status = 2;
+                            this.GPUOC2_Status = 2;
                             this.SetGPUMode(1, "l");
                         }
                         else
                         {
-                            this.GPUOC_Status = 3;
+                            this.GPUOC2_Status = 3;
                             this.SetGPUMode(1, "m");
                         }
                     }
