@@ -66,20 +66,32 @@ namespace GPUOC_APP.Tests
         [Fact]
         public void FanCommandsAreFlaggedAndTheSpeedIsStoredPerMode()
         {
+            // On Windows this is the laptop's real setting, so it is put back afterwards.
+            object mode = Registry.GetValue(Hotkey, "CurrentMode", null);
             Registry.SetValue(Hotkey, "CurrentMode", "tests");
-            WMIEvent wmi = new WMIEvent();
+            try
+            {
+                WMIEvent wmi = new WMIEvent();
 
-            wmi.SetFullFanSpeed(2);
-            Assert.Equal(new[] { "w_arg121^16777218" }, LastCommands(1));
-            Assert.Equal("2", Registry.GetValue(Hotkey + @"tests\", "FanSpeed", null));
+                wmi.SetFullFanSpeed(2);
+                Assert.Equal(new[] { "w_arg121^16777218" }, LastCommands(1));
+                Assert.Equal("2", Registry.GetValue(Hotkey + @"tests\", "FanSpeed", null));
 
-            wmi.SetCustomFan(0x10);
-            Assert.Equal(new[] { "w_arg121^16777216", "w_arg121^117440528" }, LastCommands(2));
-            Assert.Equal(3, wmi.FanSpeed);
+                wmi.SetCustomFan(0x10);
+                Assert.Equal(new[] { "w_arg121^16777216", "w_arg121^117440528" }, LastCommands(2));
+                Assert.Equal(3, wmi.FanSpeed);
 
-            wmi.SetCustomFan(0);
-            Assert.Equal(new[] { "w_arg121^117440528", "w_arg121^117440512" }, LastCommands(2));
-            Assert.Equal(3, wmi.FanSpeed);
+                wmi.SetCustomFan(0);
+                Assert.Equal(new[] { "w_arg121^117440528", "w_arg121^117440512" }, LastCommands(2));
+                Assert.Equal(3, wmi.FanSpeed);
+            }
+            finally
+            {
+                if (mode != null)
+                {
+                    Registry.SetValue(Hotkey, "CurrentMode", mode);
+                }
+            }
         }
     }
 }
