@@ -137,7 +137,7 @@ namespace GPUOC_APP
 
         public string CurrentMode()
         {
-            var CurrentMode = Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\", "CurrentMode", "");
+            var CurrentMode = Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\", "CurrentMode", "") ?? "";
 
             return CurrentMode.ToString();
         }
@@ -150,7 +150,7 @@ namespace GPUOC_APP
             }
             get
             {
-                return Convert.ToInt16(Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\", "FanSpeed_Backup", "0").ToString());
+                return Convert.ToInt16((Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\", "FanSpeed_Backup", "0") ?? "0").ToString());
             }
         }
 
@@ -166,7 +166,7 @@ namespace GPUOC_APP
             }
             get
             {
-                return Convert.ToInt16(Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanSpeed", "0").ToString());
+                return Convert.ToInt16((Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanSpeed", "0") ?? "0").ToString());
             }
         }
 
@@ -175,16 +175,16 @@ namespace GPUOC_APP
         /// </summary>
         public int FanStart()
         {
-            return Convert.ToInt32(Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanStart", "0").ToString() , 10);
+            return Convert.ToInt32((Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanStart", "0") ?? "0").ToString() , 10);
         }
 
         public int FanStop()
         {
-            return Convert.ToInt32(Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanStop", "0").ToString(), 10);
+            return Convert.ToInt32((Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanStop", "0") ?? "0").ToString(), 10);
         }
         public int FanFullSpeed()
         {
-            return Convert.ToInt32(Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanFullSpeed", "0").ToString(), 10);
+            return Convert.ToInt32((Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\" + CurrentMode() + @"\", "FanFullSpeed", "0") ?? "0").ToString(), 10);
         }
     }
 }
