@@ -171,6 +171,7 @@ namespace GPUOC_APP
             if (Convert.ToString(Registry.GetValue(@"HKEY_CURRENT_USER\Software\hotkey\", "SupportGPUOC", "0")) != "1")
             {
                 base.Close();
+                return;
             }
             // InitGPU_API returns 0 on success. SetWMI is created only on this path, so the
             // failure branch hides the save button.
