@@ -1125,6 +1125,7 @@ namespace GPUOC_APP
             }
             else
             {
+                this.grid_loading.Visibility = Visibility.Hidden;
                 this.show_ACWarning();
             }
         }
