@@ -31,6 +31,7 @@ namespace GPUOC_APP
             this.InitializeComponent();
             LoadMultiLang();
             Microsoft.Win32.SystemEvents.PowerModeChanged += SystemEvents_PowerModeChanged;
+            this.Closed += (sender, e) => Microsoft.Win32.SystemEvents.PowerModeChanged -= SystemEvents_PowerModeChanged;
         }
 
         private void LoadMultiLang()
