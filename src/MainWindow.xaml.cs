@@ -490,7 +490,6 @@ namespace GPUOC_APP
             string temp = "null";
             int size = 255;
             string default_path = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
-            FontFamily font_family = new FontFamily("Calibri");
             string userLang = System.Globalization.CultureInfo.CurrentCulture.Name.ToLower();
             try
             {
@@ -840,7 +839,6 @@ namespace GPUOC_APP
         /// </summary>
         private void Update_freq_ui_color(int EndAngle)
         {
-            System.Windows.Media.Brush preBrush = this.Arc_freq.Fill;
             EndAngle += 0x7f;
             byte Color_r;
             byte Color_g;
@@ -877,7 +875,6 @@ namespace GPUOC_APP
 
         private void Update_Memoryfreq_ui_color(int EndAngle)
         {
-            System.Windows.Media.Brush preBrush = this.Arc_freq_Memory.Fill;
             EndAngle += 0x7f;
             byte Color_r;
             byte Color_g;
@@ -919,7 +916,6 @@ namespace GPUOC_APP
         /// </summary>
         private void Update_Temp_ui_color(int EndAngle)
         {
-            System.Windows.Media.Brush preBrush = this.Arc_freq_Temp.Fill;
             EndAngle += 0x7f;
             byte Color_r;
             byte Color_g;
@@ -1821,7 +1817,6 @@ namespace GPUOC_APP
         private void Read_manual_offset()
         {
             Slider[] offset_array = { this.offset_0, this.offset_1, this.offset_2, this.offset_3, this.offset_4, this.offset_5, this.offset_6, this.offset_7, this.offset_8, this.offset_9, this.offset_10, this.offset_11, this.offset_12, this.offset_13, this.offset_14, this.offset_15, this.offset_16, this.offset_17, this.offset_18, this.offset_19, this.offset_20, this.offset_21, this.offset_22, this.offset_23, this.offset_24, this.offset_25, this.offset_26 };
-            StringBuilder vRet = new StringBuilder(255);
             string path="";
             
             int count = 0;
@@ -1868,11 +1863,9 @@ namespace GPUOC_APP
         private void Read_linear_offset()
         {
             Slider[] offset_array = { this.offset_0, this.offset_1, this.offset_2, this.offset_3, this.offset_4, this.offset_5, this.offset_6, this.offset_7, this.offset_8, this.offset_9, this.offset_10, this.offset_11, this.offset_12, this.offset_13, this.offset_14, this.offset_15, this.offset_16, this.offset_17, this.offset_18, this.offset_19, this.offset_20, this.offset_21, this.offset_22, this.offset_23, this.offset_24, this.offset_25, this.offset_26 };
-            StringBuilder vRet = new StringBuilder(255);
             string path = "";
             double min_Value=0;
             double max_Value=0;
-            string default_file = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
             if (this.GPU_Item_Curr.Content.ToString().Contains("2"))
             {
                 path = @"HKEY_CURRENT_USER\Software\hotkey\VFPoint\vf1\";
@@ -1925,8 +1918,7 @@ namespace GPUOC_APP
             }
             else if (offset_min >  offset_max)
             {
-                double rate = 0;
-                rate = Math.Round((offset_min - offset_max) / 27);
+                double rate = Math.Round((offset_min - offset_max) / 27);
                 offset_array[0].Value = offset_min;
                 for (int count = 1; count < 26; count++)
                 {
@@ -1941,8 +1933,7 @@ namespace GPUOC_APP
             }
             else
             {
-                double rate = 0;
-                rate = Math.Round((offset_max - offset_min) / 27);
+                double rate = Math.Round((offset_max - offset_min) / 27);
                 offset_array[0].Value = offset_min;
                 for (int count = 1; count < 26; count++)
                 {

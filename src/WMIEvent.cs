@@ -99,7 +99,6 @@ namespace GPUOC_APP
             }
             catch
             {
-                result = "";
                 // Any write failure surfaces as ArgumentException("SetCommand"), without the
                 // original exception.
                 throw new ArgumentException("SetCommand");

@@ -39,7 +39,6 @@ namespace GPUOC_APP
             StringBuilder sbTemp = new StringBuilder(255);
             string strInitValue = "null";
             int iSize = 255;
-            FontFamily fontfamyily_tahoma = new FontFamily("Calibri");
 
             // The ini file is looked up beside the executable, not in the working directory.
             string strDirPath = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
