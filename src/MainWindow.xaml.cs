@@ -383,7 +383,7 @@ namespace GPUOC_APP
                     this.UpdatePageUI();
                     this.grid_loading.Visibility = Visibility.Hidden;
                 }
-            }), new object[0]);
+            }));
         }
 
         /// <summary>
@@ -675,7 +675,7 @@ namespace GPUOC_APP
                         // MemoryFreqFull so the gauge stops at full scale.
                         if (this.MemoryFreqFull < this.freq_M_new)
                         {
-                            this.freq_M_new = (int)this.MemoryFreqFull;
+                            this.freq_M_new = this.MemoryFreqFull;
                         }
                         this.Update_Memoryfreq_ui(this.freq_M_new);
                     }
@@ -828,8 +828,8 @@ namespace GPUOC_APP
             // The animation starts from the angle currently drawn, which may be partway through an
             // earlier animation.
             this.angle_old = this.Arc_freq.EndAngle;
-            double rate = Math.Round((double)(((double)GPUfreqfull / 2.0) / 127.0), 1);
-            this.angle_new = Math.Round(((double)freq) / rate, 0) - 127.0;
+            double rate = Math.Round(GPUfreqfull / 2.0 / 127.0, 1);
+            this.angle_new = Math.Round(freq / rate, 0) - 127.0;
         }
 
         /// <summary>
@@ -846,7 +846,7 @@ namespace GPUOC_APP
             if (EndAngle < 0x80)
             {
                 Color_r = (byte)((0x7f - EndAngle) / 3);
-                Color_g = (byte)0xff;
+                Color_g = 0xff;
                 Color_b = (byte)((EndAngle * 2) - 0x1a);
             }
             else
@@ -869,8 +869,8 @@ namespace GPUOC_APP
         private void Update_Memoryfreq_ui(int freq)
         {
             this.angle_old_M = this.Arc_freq_Memory.EndAngle;
-            double rate = Math.Round((double)(((double)MemoryFreqFull / 2.0) / 127.0), 1);
-            this.angle_new_M = Math.Round(((double)freq) / rate, 0) - 127.0;
+            double rate = Math.Round(MemoryFreqFull / 2.0 / 127.0, 1);
+            this.angle_new_M = Math.Round(freq / rate, 0) - 127.0;
         }
 
         private void Update_Memoryfreq_ui_color(int EndAngle)
@@ -882,7 +882,7 @@ namespace GPUOC_APP
             if (EndAngle < 0x80)
             {
                 Color_r = (byte)((0x7f - EndAngle) / 3);
-                Color_g = (byte)0xff;
+                Color_g = 0xff;
                 Color_b = (byte)((EndAngle * 2) - 0x1a);
             }
             else
@@ -906,8 +906,8 @@ namespace GPUOC_APP
         private void Update_Temp_ui(int temp)
         {
             this.angle_old_T = this.Arc_freq_Temp.EndAngle;
-            double rate = Math.Round((double)(((double)GPUTempFull / 2.0) / 127.0), 1);
-            this.angle_new_T = Math.Round(((double)temp) / rate, 0) - 127.0;
+            double rate = Math.Round(GPUTempFull / 2.0 / 127.0, 1);
+            this.angle_new_T = Math.Round(temp / rate, 0) - 127.0;
         }
 
         /// <summary>
@@ -922,16 +922,16 @@ namespace GPUOC_APP
             byte Color_b;
             if (EndAngle < 0x80)
             {
-                Color_r = (byte)0x47;
-                Color_g = (byte)0xc2;
-                Color_b = (byte)240;
+                Color_r = 0x47;
+                Color_g = 0xc2;
+                Color_b = 240;
                
             }
             else
             {
-                Color_r = (byte)255;
-                Color_g = (byte)0;
-                Color_b = (byte)0;
+                Color_r = 255;
+                Color_g = 0;
+                Color_b = 0;
 
             }
             System.Windows.Media.Brush brush = new SolidColorBrush(Color.FromArgb(0xe0, Color_r, Color_g, Color_b));
@@ -983,7 +983,7 @@ namespace GPUOC_APP
                     {
                         // The fan slider runs 0 to 20 in steps of 2 and is stored halved; slider
                         // 14 is stored as 7 and restored as 14.
-                        this.GPUFanOffset = (int)Math.Round((double)(this.SL_Increment_Fan.Value / 2.0), 0);
+                        this.GPUFanOffset = (int)Math.Round(this.SL_Increment_Fan.Value / 2.0, 0);
                         this.SetWMI.UpdateGPUOCIcon(1);
                     }
                     if (this.BTN_OFF.IsChecked == false)
@@ -1113,7 +1113,7 @@ namespace GPUOC_APP
                 else
                 {
                     this.SetWMI.UpdateGPUOCIcon(1);
-                    this.GPUFanOffset = (int)Math.Round((double)(this.SL_Increment_Fan.Value / 2.0), 0);
+                    this.GPUFanOffset = (int)Math.Round(this.SL_Increment_Fan.Value / 2.0, 0);
                     this.grid_fan.IsEnabled = true;
                 }
                 this.updateOCMaxUI = true;
@@ -1137,10 +1137,10 @@ namespace GPUOC_APP
             string mFreq = "0";
             if(number.Contains("1")){
                 Freq = GPUOC2_Freq.ToString();
-                mFreq = (GPUMOC2_Freq).ToString();
+                mFreq = GPUMOC2_Freq.ToString();
             }else{
-                Freq = (GPUOC_Freq).ToString();
-                mFreq = (GPUMOC_Freq).ToString();
+                Freq = GPUOC_Freq.ToString();
+                mFreq = GPUMOC_Freq.ToString();
             }
             this.SetWMI.FileExec("gpuoccontrol.exe", number +"_c_" + Freq);
             this.SetWMI.FileExec("gpuoccontrol.exe", number +"_m_" + mFreq);
@@ -1270,7 +1270,7 @@ namespace GPUOC_APP
                 {
                     base.Close();
                 }
-            }), new object[0]);
+            }));
         }
 
         /// <summary>
@@ -1522,7 +1522,7 @@ namespace GPUOC_APP
                 this.memory_freq_v.Content = this.freq_M_new;
                 if (this.MemoryFreqFull < this.freq_M_new)
                 {
-                    this.freq_M_new = (int)this.MemoryFreqFull;
+                    this.freq_M_new = this.MemoryFreqFull;
                 }
                 this.Update_Memoryfreq_ui(this.freq_M_new);
             }
@@ -1716,7 +1716,7 @@ namespace GPUOC_APP
                     {
                         Update_linear_UI(Math.Round(mySlider.Value), this.offset_0.Value);
                     }
-                }), new object[0]);
+                }));
             }
         }
 
