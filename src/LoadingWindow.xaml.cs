@@ -27,13 +27,13 @@ namespace GPUOC_APP
 
         private void FitWindowSize()
         {
-            double dblSrceenWidth = SystemParameters.PrimaryScreenWidth;
-            double dblSrceenHeigth = SystemParameters.PrimaryScreenHeight;
+            double dblScreenWidth = SystemParameters.PrimaryScreenWidth;
+            double dblScreenHeight = SystemParameters.PrimaryScreenHeight;
 
             // On a 1920x1080 screen the ratios are 3223/1920*1.2 ≈ 2.01 and 2006/1080*1.1 ≈ 2.04,
             // so 812x944 becomes about 403x462.
-            double dbWidthRatio = (3223 / dblSrceenWidth * 1.2);
-            double dbHeightRatio = (2006 / dblSrceenHeigth * 1.1);
+            double dbWidthRatio = (3223 / dblScreenWidth * 1.2);
+            double dbHeightRatio = (2006 / dblScreenHeight * 1.1);
             
             this.Width = _dbRawWidth / dbWidthRatio;
             this.Height = _dbRawHeight / dbHeightRatio;

@@ -179,8 +179,8 @@ namespace GPUOC_APP
             {
                 this.SetWMI = new WMIEvent();
                 this.SetWMI.UpdateEvent += new WMIEvent.UpdateEventHandler(this.SetWMI_UpdateEvent);
-                string lang = Marshal.PtrToStringUni(Get_GPU_name());
-                this.GPU_Name.Content = this.GPUNamelang + " "+ lang;
+                string name = Marshal.PtrToStringUni(Get_GPU_name());
+                this.GPU_Name.Content = this.GPUNamelang + " "+ name;
                 
                 // With fewer than two cards the card selector is disabled.
                 if (Get_GPU_TotalNumber() < 2)
@@ -190,8 +190,8 @@ namespace GPUOC_APP
                 }
                 else
                 {
-                    lang = Marshal.PtrToStringUni(Get_GPU_name2());
-                    this.BTN_SelectCard.Content = this.GPUNamelang + " " + lang;
+                    name = Marshal.PtrToStringUni(Get_GPU_name2());
+                    this.BTN_SelectCard.Content = this.GPUNamelang + " " + name;
                 }
                 this.ReadOEM();
                 this.UpdatePageUI();
@@ -694,8 +694,8 @@ namespace GPUOC_APP
                 {
                     // The raw voltage is divided by one million to show volts; 812500 shows as
                     // 0.8125.
-                    double i = Get_GPU_Volt() / 1000.0 / 1000.0;
-                    this.GPU_voltae_v.Content = Math.Round(i, 5).ToString();
+                    double voltage = Get_GPU_Volt() / 1000.0 / 1000.0;
+                    this.GPU_voltae_v.Content = Math.Round(voltage, 5).ToString();
                 }
                 // Set after saving so the full-scale values are read again once the new offsets
                 // apply. It stays set and retries each second until Set_GPU_Number succeeds.
@@ -1175,15 +1175,15 @@ namespace GPUOC_APP
                 }
             }
 
-            string default_file = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            string default_path = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
             Process process = new Process();
-            process.StartInfo.FileName = default_file + "\\gpuoccontrol.exe";
+            process.StartInfo.FileName = default_path + "\\gpuoccontrol.exe";
             process.StartInfo.CreateNoWindow = true;
             process.StartInfo.Arguments = GPUindex.ToString() + "_s_" + mode;
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.RedirectStandardInput = true;
             process.StartInfo.RedirectStandardOutput = true;
-            process.StartInfo.WorkingDirectory = default_file;
+            process.StartInfo.WorkingDirectory = default_path;
             process.Start();
             process.Close();
             return 0;
@@ -1337,7 +1337,7 @@ namespace GPUOC_APP
         /// set; a registry failure is ignored. On battery, an ON selection is reverted with a
         /// warning.
         /// </summary>
-        private void Update_ACstatu()
+        private void Update_ACStatus()
         {
             if (SystemParameters.PowerLineStatus == PowerLineStatus.Online)
             {
@@ -1397,7 +1397,7 @@ namespace GPUOC_APP
                     this.SL_Increment_Fan.Value = 0.0;
                     this.grid_fan.IsEnabled = false;
                 }
-                Update_ACstatu();            
+                Update_ACStatus();            
             }
         }
 
@@ -1419,7 +1419,7 @@ namespace GPUOC_APP
                 this.SL_Increment_Fan.Value = this.GPUFanOffset * 2;
                 this.grid_fan.IsEnabled = true;
                 this.grid_inc.IsEnabled = true;
-                Update_ACstatu();
+                Update_ACStatus();
             }
         }
 
@@ -1733,7 +1733,7 @@ namespace GPUOC_APP
             int size = 255;
             int count = 0;
             int GPUModeStatus = 0;
-            string default_file = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
+            string default_path = Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName);
             if (this.GPU_Item_Curr.Content.ToString().Contains("2"))
             {
                 s_path = "\\vf1.ini";
@@ -1745,15 +1745,15 @@ namespace GPUOC_APP
                 GPUModeStatus = this.GPUOC_Status;
             }    
 
-            GetPrivateProfileString("65", "f", temp, vRet, size, default_file + s_path);
+            GetPrivateProfileString("65", "f", temp, vRet, size, default_path + s_path);
             // Chart ceiling: the frequency of the last point plus the maximum core offset.
             double guardValue = Convert.ToDouble(vRet.ToString())+ GPUOCmax;
             
             for (int start = 39; start < 66; start++)
             {
-                GetPrivateProfileString(start.ToString(), "v", temp, vRet, size, default_file + s_path);
+                GetPrivateProfileString(start.ToString(), "v", temp, vRet, size, default_path + s_path);
                 temp_V = vRet.ToString();
-                GetPrivateProfileString(start.ToString(), "f", temp, vRet, size, default_file + s_path);
+                GetPrivateProfileString(start.ToString(), "f", temp, vRet, size, default_path + s_path);
                 temp_F = vRet.ToString();
                 // Point frequencies are rounded to the nearest 5 MHz; 1387 becomes 1385.
                 double f_value = Math.Round(Convert.ToDouble(temp_F) / 5)*5;
